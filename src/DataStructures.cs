@@ -276,6 +276,20 @@ namespace branelor
         }
 
         /// <summary>
+        /// Inserts default(T) at index (0..Count; other indexes are ignored) and keeps the cursor
+        /// on the item it was on.
+        /// </summary>
+        public void InsertAt(int index)
+        {
+            if (index >= 0 && index <= this.Count)
+            {
+                base.Insert(index, default(T));
+                if (index <= this.cursor)
+                    this.cursor++;
+            }
+        }
+
+        /// <summary>
         /// This hides List&lt;T&gt;.RemoveAt, so the cursor is only adjusted when called through
         /// this type. Removing the selected item moves the cursor back one; removing an item before
         /// it leaves the cursor pointing at whatever has shifted into that slot.
@@ -613,13 +627,9 @@ namespace branelor
             return retval;
         }
 
-        /// <summary>
-        /// The non-generic enumerator yields key/value pairs rather than the values themselves, and
-        /// takes no lock.
-        /// </summary>
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return this.dictionary.GetEnumerator();
+            return this.GetEnumerator();
         }
     }
 
@@ -642,6 +652,17 @@ namespace branelor
         public override bool Contains(string value)
         {
             return base.Contains(value);
+        }
+    }
+
+    /// <summary>
+    /// A dictionary keyed by strings that ignores case using ordinal comparison.
+    /// </summary>
+    public class DictionarySetCI<TValue> : Dictionary<string, TValue>
+    {
+        public DictionarySetCI()
+            : base(StringComparer.OrdinalIgnoreCase)
+        {
         }
     }
 }

@@ -9,9 +9,7 @@ namespace branelor {
 			if (string.IsNullOrWhiteSpace(basePath)) basePath = branelor.AssemblyUtils.ExecutingAssemblyDirectory;
 			if (string.IsNullOrWhiteSpace(filespec)) filespec = path;
 			watcher.Path = basePath;
-			// The filter is the full path passed in, not the split file spec, so filespec is
-			// computed but never applied.
-			watcher.Filter = path; //We need to work better without this, but, for now we'll pass in the full path, narrow the watcher to only find the instance it was told to look for.
+			watcher.Filter = filespec;
 			// Wrapping Invoke binds this particular delegate instance; a null handler throws here.
 			watcher.Changed += new System.IO.FileSystemEventHandler(changedHandler.Invoke);
 			watcher.EnableRaisingEvents = enableNow;

@@ -57,9 +57,8 @@ namespace branelor {
 						imgAttribute.SetColorMatrix(colorMatrix,
 							ColorMatrixFlag.Default,
 							ColorAdjustType.Bitmap);
-						// Always draws at (0,0); the location parameter is not used.
 						g.DrawImage(origBitmap,
-							new Rectangle(0, 0, width, height),
+							new Rectangle(location.X, location.Y, width, height),
 							0, 0, origBitmap.Width, origBitmap.Height,
 							GraphicsUnit.Pixel,
 							imgAttribute);

@@ -33,6 +33,7 @@ namespace branelor
 
 			this.fileWatcher = new FileWatcher(path);
 			this.fileWatcher.Changed += fileWatcher_Changed;
+			this.fileWatcher.Enabled = true;
 		}
 
 		public abstract void SaveAllOptions();

@@ -37,12 +37,12 @@ namespace branelor
         }
 
         /// <summary>
-        /// Matches only the "/" prefix and any argument that merely starts with the name, so "/a"
-        /// also finds "/abc:1". Returns "" when none matches; the value is lower-cased.
+        /// Matches any argument that merely starts with "/" or "-" and the name, so "/a" also finds
+        /// "/abc:1". Returns "" when none matches; the value is lower-cased.
         /// </summary>
         protected string getArgValue(string argName)
         {
-            var argMatch = argsLower.Where(arg => arg.StartsWith($"/{argName}"));
+            var argMatch = argsLower.Where(arg => arg.StartsWith($"/{argName}") || arg.StartsWith($"-{argName}"));
             if (argMatch.Count() > 0) {
                 var x = regexArgSwitch.Match(argMatch.First().ToString());
                 if (x != null && x.Groups.Count == 3)

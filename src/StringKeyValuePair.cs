@@ -14,4 +14,8 @@ namespace branelor
 		public readonly string Key;
 		public readonly string Value;
 	}
+
+	public class StringKeyValueList : System.Collections.Generic.List<StringKeyValuePair>
+	{
+	}
 }

@@ -233,12 +233,12 @@ namespace branelor
                 }
                 else if ( IsRelativeUrlWithFullPath( url ) )
                 {
-                    string reducedAbsUrl = UriUtils.Canonicalize( referenceAbsUrl.Scheme + "://" + referenceAbsUrl.Host + url );
+                    string reducedAbsUrl = UriScheme.Canonicalize( referenceAbsUrl.Scheme + "://" + referenceAbsUrl.Host + url );
                     TryParse( reducedAbsUrl, out uri );
                 }
                 else if ( IsRelativeUrl( url ) )
                 {
-                    string combined = UriUtils.Canonicalize( referenceAbsUrl.Scheme + "://" + StringUtils.EnsureTrailingSlash( referenceAbsUrl.Host + referenceAbsUrl.Path ) + url );
+                    string combined = UriScheme.Canonicalize( referenceAbsUrl.Scheme + "://" + StringUtils.EnsureTrailingSlash( referenceAbsUrl.Host + referenceAbsUrl.Path ) + url );
                     TryParse( combined, out uri );
                 }
             }

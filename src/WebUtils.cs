@@ -248,7 +248,7 @@ namespace branelor
 			htmlStream = null;
 			string mime = null;
 
-			var req = WebUtils.CreateWebRequest(UriUtils.Canonicalize(url), userAgent);
+			var req = WebUtils.CreateWebRequest(UriScheme.Canonicalize(url), userAgent);
 			req.Timeout = 5000;
 			if (req != null)
 			{

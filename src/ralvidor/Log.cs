@@ -1,6 +1,8 @@
 using Microsoft.VisualBasic.Logging;
 using System;
 using System.Diagnostics;
+using System.Text;
+using System.Threading.Tasks;
 
 namespace ralvidor {
     #region Description
@@ -21,6 +23,78 @@ namespace ralvidor {
 
     ***********************************************************************************/
     #endregion
+    /// <summary>
+    /// Writes error and debug entries to ralvidor.log in the current directory, to the debug output,
+    /// by e-mail and to the event log. It never throws into its caller, and a call made while the
+    /// same thread is already logging (such as LogOptionsFile's watcher failing while Log starts)
+    /// is dropped.
+    /// </summary>
+    public static class Log {
+        static readonly object syncRoot = new object();
+        static LogOptionsFile optionsFile;
+        [ThreadStatic] static bool isLogging;
+
+        public static void Error(Exception ex, branelor.StringKeyValueList data = null, bool writeToFile = true, bool writeToDebugOutput = true,
+                                 bool sendEmail = false, bool postEvent = true) {
+            write(LogLevels.Error, () => LogOptions.OutputFullStackTraceOnError ? ex.ToString() : ex.Message, data, false,
+                  writeToFile, writeToDebugOutput, sendEmail, postEvent, false);
+        }
+
+        public static void Debug(string message, branelor.StringKeyValueList data = null, bool includeStackTrace = false, bool writeToFile = true,
+                                 bool writeToDebugOutput = true, bool sendEmail = false, bool postEvent = false, bool onlyAtDebugLevel = true) {
+            write(LogLevels.Debug, () => message, data, includeStackTrace, writeToFile, writeToDebugOutput, sendEmail, postEvent, onlyAtDebugLevel);
+        }
+
+        static void write(LogLevels level, Func<string> message, branelor.StringKeyValueList data, bool includeStackTrace, bool writeToFile,
+                          bool writeToDebugOutput, bool sendEmail, bool postEvent, bool onlyAtDebugLevel) {
+            if (isLogging) return;
+            isLogging = true;
+            try {
+                lock (syncRoot) {
+                    if (optionsFile == null) {
+                        LogOptions.LogLevel = LogDefaults.LogLevel;
+                        LogOptions.OutputFullStackTraceOnError = LogDefaults.OutputFullStackTraceOnError;
+                        LogOptions.DefeatEventPosting = LogDefaults.DefeatEventPosting;
+                        LogOptions.EmailOnError = LogDefaults.EmailOnError;
+                        optionsFile = new LogOptionsFile();
+                        optionsFile.LoadAllOptions();
+                    }
+                    if (onlyAtDebugLevel && LogOptions.LogLevel != LogLevels.Debug) return;
+
+                    var eventType = level.ToLogEventType();
+                    var entry = new StringBuilder($"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff}\t{eventType.Name}\t{message()}");
+                    if (data != null) {
+                        foreach (var pair in data)
+                            entry.Append($"\t{pair.Key}={pair.Value}");
+                    }
+                    if (includeStackTrace)
+                        entry.AppendLine().Append(new StackTrace(true));
+                    var text = entry.ToString();
+
+                    if (writeToFile) {
+                        using (var listener = new FileLogTraceListener() {
+                            Location = LogFileLocation.Custom, CustomLocation = Environment.CurrentDirectory, BaseFileName = "ralvidor",
+                            Append = true, AutoFlush = true }) {
+                            listener.WriteLine(text);
+                        }
+                    }
+                    if (writeToDebugOutput)
+                        System.Diagnostics.Debug.WriteLine(text);
+                    if (sendEmail && LogOptions.EmailOnError)
+                        Task.Run(() => branelor.EmailUtils.SendMail("ralvidor " + eventType.Name, text, true, false));
+                    if (postEvent && !LogOptions.DefeatEventPosting) {
+                        try {
+                            EventLog.WriteEntry("ralvidor", text, level == LogLevels.Error ? EventLogEntryType.Error : EventLogEntryType.Information);
+                        } catch { }
+                    }
+                }
+            } catch {
+            } finally {
+                isLogging = false;
+            }
+        }
+    }
+
     public static class LogLevelsExtensionMethods {
         /// <summary>
         /// Maps each log level to its matching event type. Any value outside Error, Debug and Info
@@ -72,6 +146,7 @@ namespace ralvidor {
             SaveOption("LogLevel", (int)LogOptions.LogLevel, LogLevelCommentForXmlOptionsFile);
             SaveOption("OutputFullStackTraceOnError", LogOptions.OutputFullStackTraceOnError, "");
             SaveOption("DefeatEventPosting", LogOptions.DefeatEventPosting, "");
+            SaveOption("EmailOnError", LogOptions.EmailOnError, "");
         }
         public override void LoadAllOptions() {
             int logLevel;
