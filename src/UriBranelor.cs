@@ -152,7 +152,8 @@ namespace branelor
         {
             bool found = false;
 
-            path = fileName = "";
+            path = urlPath;
+            fileName = "";
 
             // '/' = folder
             // '/xyz/' = folder
