@@ -35,6 +35,14 @@ namespace branelor.Tests
             Assert.Equal(Path.GetFileName(Environment.GetCommandLineArgs()[0]), ProcessUtils.CurrentProcessFileName);
         }
 
+        [Fact]
+        public void TheExampleProgramHoldsTheSingleInstanceMutex()
+        {
+            // The mutex is named after the entry assembly, which the test host lacks: the README's example is the program.
+            var example = Path.Combine(AssemblyUtils.ExecutingAssemblyDirectory, "../../../../../example/bin/Debug/net48/example.exe");
+            Assert.StartsWith("Single instance: True", ProcessUtils.ExecuteCmdAndRedirectToString("mono", "\"" + example + "\" x"));
+        }
+
         class ToolArgs : ProgramArgsBase
         {
             public string Mode;
