@@ -81,12 +81,10 @@ namespace ralvidor {
                     if (writeToDebugOutput)
                         System.Diagnostics.Debug.WriteLine(text);
                     if (sendEmail && LogOptions.EmailOnError)
-                        Task.Run(() => branelor.EmailUtils.SendMail("ralvidor " + eventType.Name, text, true, false));
-                    if (postEvent && !LogOptions.DefeatEventPosting) {
-                        try {
-                            EventLog.WriteEntry("ralvidor", text, level == LogLevels.Error ? EventLogEntryType.Error : EventLogEntryType.Information);
-                        } catch { }
-                    }
+                        Task.Run(() => branelor.EmailUtils.SendMail("ralvidor " + eventType.Name, text, false, false));
+                    // Last, so that a failure to post the event, caught below, skips nothing else.
+                    if (postEvent && !LogOptions.DefeatEventPosting)
+                        EventLog.WriteEntry("ralvidor", text, level == LogLevels.Error ? EventLogEntryType.Error : EventLogEntryType.Information);
                 }
             } catch {
             } finally {

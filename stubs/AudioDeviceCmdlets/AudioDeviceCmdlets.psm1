@@ -1,5 +1,5 @@
 # Stand-in for the AudioDeviceCmdlets module, which drives the machine's audio devices on Windows.
-# Only the two cmdlets that WindowsAudioDevice calls are here. The devices come from devices.csv
+# Only the two cmdlets that WindowsAudioDevice calls are here. The devices come from devices.psd1
 # beside this file; the current default of each device type is kept in a state file in the temp
 # folder, so a run leaves the repository clean.
 
@@ -9,13 +9,13 @@ function Get-AudioDevice {
     param([switch]$List)
     $defaults = if (Test-Path $stateFile) { @(Import-Csv $stateFile) } else { @() }
     $index = 0
-    foreach ($device in Import-Csv (Join-Path $PSScriptRoot 'devices.csv')) {
+    foreach ($device in (Import-PowerShellDataFile (Join-Path $PSScriptRoot 'devices.psd1')).Devices) {
         $index++
         $saved = $defaults | Where-Object Type -eq $device.Type
         [pscustomobject][ordered]@{
             Index                = $index
-            Default              = if ($saved) { $saved.ID -eq $device.ID } else { $device.Default -eq 'True' }
-            DefaultCommunication = $device.DefaultCommunication -eq 'True'
+            Default              = if ($saved) { $saved.ID -eq $device.ID } else { $device.Default }
+            DefaultCommunication = $device.DefaultCommunication
             Type                 = $device.Type
             Name                 = $device.Name
             ID                   = $device.ID
