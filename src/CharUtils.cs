@@ -149,9 +149,9 @@ namespace branelor
             romanLetterDic.Add((char)0x12B, 'i');
             romanLetterDic.Add((char)0x12C, 'I');
             romanLetterDic.Add((char)0x12D, 'i');
-            romanLetterDic.Add((char)0x12E, 'J');
-            romanLetterDic.Add((char)0x12F, 'j');
-            romanLetterDic.Add((char)0x130, 'j');
+            romanLetterDic.Add((char)0x12E, 'I');
+            romanLetterDic.Add((char)0x12F, 'i');
+            romanLetterDic.Add((char)0x130, 'I');
             romanLetterDic.Add((char)0x134, 'J');
             romanLetterDic.Add((char)0x135, 'j');
             romanLetterDic.Add((char)0x136, 'K');

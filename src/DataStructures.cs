@@ -292,7 +292,7 @@ namespace branelor
         /// <summary>
         /// This hides List&lt;T&gt;.RemoveAt, so the cursor is only adjusted when called through
         /// this type. Removing the selected item moves the cursor back one; removing an item before
-        /// it leaves the cursor pointing at whatever has shifted into that slot.
+        /// it keeps the cursor on the item it was on.
         /// </summary>
         public void RemoveAt(int index)
         {
@@ -303,6 +303,8 @@ namespace branelor
                 {
                     this.goPrev();
                 }
+                else if (index < this.CurrentIndex)
+                    this.cursor--;
             }
         }
     }
@@ -341,15 +343,19 @@ namespace branelor
         public void Add(TKey key, TValue value)
         {
             if (wrLock != null) wrLock.EnterWriteLock();
+            try
+            {
+                // The dictionary add runs first so a duplicate key throws before either order map
+                // changes.
+                dict.Add(key, value);
 
-            // The dictionary add runs first so a duplicate key throws before either order map
-            // changes. Any exception here leaves the write lock held, since there is no finally.
-            dict.Add(key, value);
-
-            counterToKeyDict.Add(++this.counter, key);
-            keyToCounterDict.Add(key, counter);
-
-            if (wrLock != null) wrLock.ExitWriteLock();
+                counterToKeyDict.Add(++this.counter, key);
+                keyToCounterDict.Add(key, counter);
+            }
+            finally
+            {
+                if (wrLock != null) wrLock.ExitWriteLock();
+            }
         }
 
         public bool ContainsKey(TKey key)
@@ -437,14 +443,13 @@ namespace branelor
         }
 
         /// <summary>
-        /// A null item reads as "empty", so a stored null value, or default(T) for value types, is
-        /// indistinguishable from an empty queue.
+        /// False only on an empty queue; a stored null value is dequeued like any other.
         /// </summary>
         public virtual bool TryDequeue(out TValue item)
         {
             if (wrLock != null) wrLock.EnterWriteLock();
+            var rVal = counterToKeyDict.Count > 0;
             item = this.Dequeue();
-            var rVal = (item != null);
             if (wrLock != null) wrLock.ExitWriteLock();
             return rVal;
         }
@@ -484,16 +489,21 @@ namespace branelor
         }
 
         /// <summary>
-        /// Enumeration takes no lock and follows the dictionary's order, not insertion order.
+        /// Enumeration follows the dictionary's order, not insertion order. When thread-safe, it
+        /// runs over a copy taken under the read lock.
         /// </summary>
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
         {
-            return this.dict.GetEnumerator();
+            if (wrLock == null) return this.dict.GetEnumerator();
+            wrLock.EnterReadLock();
+            IEnumerator<KeyValuePair<TKey, TValue>> rVal = this.dict.ToList().GetEnumerator();
+            wrLock.ExitReadLock();
+            return rVal;
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            return this.dict.GetEnumerator();
+            return this.GetEnumerator();
         }
     }
 

@@ -89,16 +89,16 @@ namespace branelor
         /// Returns our current copy of our list of DriveInfos, built using the result of <see cref="DriveInfo.GetDrives()"/>.
         /// </summary>
         /// <remarks>The list is only rebuilt by <see cref="Refresh()"/>.</remarks>
-        /// <returns>The cached <see cref="Dictionary{TKey, TValue}"/></returns>
+        /// <returns>A copy of the cached <see cref="Dictionary{TKey, TValue}"/></returns>
         public Dictionary<char, DriveInfo> DriveInfoCache
         {
             get 
             {
                 lock (syncRoot)
                 {
-                    // The lock covers only fetching the reference. Callers receive the same
-                    // dictionary that Refresh clears and refills, not a copy.
-                    return driveInfoCache;
+                    // Callers receive a copy taken under the lock, so a later Refresh does not
+                    // change the dictionary they hold.
+                    return new Dictionary<char, DriveInfo>(driveInfoCache);
                 }
             }
         }

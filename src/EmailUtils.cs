@@ -95,6 +95,11 @@ namespace branelor
                         {
                             Log.Error(ex);
                         }
+                        finally
+                        {
+                            emailMessage.Dispose();
+                            smtpClient.Dispose();
+                        }
 
                     });
                 if (asynchronous)

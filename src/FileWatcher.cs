@@ -16,7 +16,7 @@ namespace branelor
     /// <summary>
     /// Watches a single file and raises Changed at most once per 500 ms, asynchronously.
     /// </summary>
-    public sealed class FileWatcher
+    public sealed class FileWatcher : IDisposable
     {
         private ReaderWriterLockSlim rwLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 
@@ -102,11 +102,11 @@ namespace branelor
                  * such as CreateFile will be discarded. Only one event will occur. You must call CreateFile, fire
                  * the event handler, and call CreateFile again to get a second event."
                  */
-                if (this.Changed != null)
+                var changed = this.Changed;
+                if (changed != null)
                 {
-                    // BeginInvoke runs the handlers on a thread-pool thread so this callback
-                    // returns at once; it throws if more than one handler is attached.
-                    Changed.BeginInvoke(this, new EventArgs(), null, null);
+                    // The handlers run on a thread-pool thread so this callback returns at once.
+                    ThreadPool.QueueUserWorkItem(state => changed(this, new EventArgs()));
                 }
             }
         }
@@ -156,6 +156,12 @@ namespace branelor
                     rwLock.ExitWriteLock();
                 }
             }
+        }
+
+        public void Dispose()
+        {
+            if (this.fsw != null)
+                this.fsw.Dispose();
         }
     }  // end class FileWatcher
 }  // end namespace branelor

@@ -6,19 +6,18 @@ namespace branelor {
 		public static string CpuId {
 			get {
 				string cpuInfo = string.Empty;
-				ManagementClass mc = new ManagementClass("win32_processor");
-				ManagementObjectCollection moc = mc.GetInstances();
-
-				foreach (ManagementObject mo in moc) {
-					// Only the first processor is read; a null processorID property throws here
-					// instead of reaching the ApplicationException below.
-					cpuInfo = mo.Properties["processorID"].Value.ToString();
-					break;
+				using (ManagementClass mc = new ManagementClass("win32_processor"))
+				using (ManagementObjectCollection moc = mc.GetInstances()) {
+					foreach (ManagementObject mo in moc) {
+						// Only the first processor is read; a null processorID reads as empty.
+						cpuInfo = (mo.Properties["processorID"].Value ?? "").ToString();
+						break;
+					}
 				}
 				if (cpuInfo != string.Empty) {
 					return cpuInfo;
 				}
-				// Thrown only when the first processor reports an empty ID or none is enumerated.
+				// Thrown only when the first processor reports an empty or missing ID, or none is enumerated.
 				throw new ApplicationException("Could not get processor ID for this computer.");
 			}
 		} //end 'CpuId' property.
@@ -29,13 +28,14 @@ namespace branelor {
 		public static string MotherboardSerial {
 			get {
 				string serialNum = "";
-				ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_BaseBoard");
-				ManagementObjectCollection information = searcher.Get();    //here we will get all 
+				using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_BaseBoard"))
+				using (ManagementObjectCollection information = searcher.Get()) {    //here we will get all 
 														//hardware information which
 														//win32 api support
-				foreach (ManagementObject obj in information) {             //loop through all 
+					foreach (ManagementObject obj in information) {             //loop through all 
 														//properties
-					serialNum = ((string)obj["SerialNumber"]).Trim();
+						serialNum = ((string)obj["SerialNumber"] ?? "").Trim();
+					}
 				}
 				return serialNum;
 			}
@@ -44,13 +44,15 @@ namespace branelor {
 		public static string NonGenericComputerSerial {
 			get {
 				string serialNum = string.Empty;
-				ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_BIOS");
-				foreach (ManagementObject obj in searcher.Get()) {	//here we will get all 
+				using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_BIOS"))
+				using (ManagementObjectCollection information = searcher.Get()) {
+					foreach (ManagementObject obj in information) {	//here we will get all 
 																	//hardware information which
 																	//win32 api support
-					serialNum = obj["SerialNumber"].ToString().Trim();
-					// Only the first BIOS entry is used.
-					break;
+						serialNum = (obj["SerialNumber"] ?? "").ToString().Trim();
+						// Only the first BIOS entry is used.
+						break;
+					}
 				}
 				// This placeholder text is compared case-insensitively and mapped to "" so callers
 				// treat it like a missing serial.

@@ -78,11 +78,10 @@ namespace branelor {
 			//got this from internet.
 			Bitmap bmpReturn = null;
 			byte[] byteBuffer = Base64StrToBytes(base64String);
-			using (MemoryStream memoryStream = new MemoryStream(byteBuffer)) {
-				// GDI+ needs the source stream kept open for the bitmap's lifetime, so disposing
-				// it here can make later use of the bitmap fail.
-				bmpReturn = (Bitmap)Image.FromStream(memoryStream);
-			}
+			// GDI+ needs the source stream kept open for the bitmap's lifetime, so it is left to the
+			// collector with the bitmap; a MemoryStream holds no unmanaged resources.
+			MemoryStream memoryStream = new MemoryStream(byteBuffer);
+			bmpReturn = (Bitmap)Image.FromStream(memoryStream);
 			return bmpReturn;
 		} //end 'Base64StringToBitmap' method.
 

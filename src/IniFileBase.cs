@@ -80,9 +80,7 @@ namespace branelor
         {
             value = 0;
 
-            // Ten characters fit any positive int, but a negative minimum needs eleven and would
-            // be cut off and parse to a different number.
-            var returnBuffer = new StringBuilder(10);  // maximum length of the value
+            var returnBuffer = new StringBuilder(1024);  // maximum length of a value
             if (WinApi.GetPrivateProfileString(this.SectionName, key, "", returnBuffer, (uint)returnBuffer.Capacity, IniFilePathAndFilename) == 0)
             {
                 // couldn't read the value because the key or INI file doesn't exist
@@ -98,7 +96,7 @@ namespace branelor
         {
             value = 0.0;
 
-            var returnBuffer = new StringBuilder(10); // maximum length of the value
+            var returnBuffer = new StringBuilder(1024); // maximum length of a value
             if (WinApi.GetPrivateProfileString(this.SectionName, key, "", returnBuffer, (uint)returnBuffer.Capacity, IniFilePathAndFilename) == 0)
             {
                 // couldn't read the value because the key or INI file doesn't exist

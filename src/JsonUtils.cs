@@ -18,7 +18,7 @@ namespace branelor {
 			if (input.Length < 3) return ret;
 
 			var openIdx = input.IndexOf('(');
-			if (openIdx == -1) return ret;
+			if (openIdx == -1 || openIdx == input.Length - 1) return ret;
 			name = input.Substring(0, openIdx);
 			// The length excludes the name, '(' and the final character, e.g. "f(ab)": 5 - 1 - 2 =
 			// 2 gives "ab". A missing ')' drops the last character of the value instead.

@@ -36,10 +36,10 @@ namespace branelor
 
 			browser.DocumentText = $"<html><head><style>{text}</style></head><body>{html}</body></html>";
 
-			// ShowDialog blocks until the dialog is closed; Close afterwards runs on a form that
-			// is already hidden.
+			// ShowDialog blocks until the dialog is closed, which only hides the form; Dispose
+			// then frees it with its panel and browser.
 			msgbox.ShowDialog();
-			msgbox.Close();
+			msgbox.Dispose();
 
 			return DialogResult.None;
 		}

@@ -29,17 +29,14 @@ namespace branelor {
 		/// <summary>
 		/// Determines whether some program is already listening on a particular port on the local machine by
 		/// iterating through the list today's local listening ports, finding out if a port with a particular value is
-		/// listed a single time. If multiple programs are accidently bound to the same port, this method
-		/// returns false even though that condition probably won't ever be fixed.
+		/// listed at all, whether on one address or on several (such as IPv4 and IPv6).
 		/// Found at: http://www.codeproject.com/Articles/2129/Secrets-of-Windows-Sockets-Port-Lifetime.
 		/// </summary>
 		/// <param name="port"></param>
 		/// <returns></returns>
 		public static bool IsLocallyListeningOnPort(int port) {
 			IPGlobalProperties ipGlobalProperties = IPGlobalProperties.GetIPGlobalProperties();
-			// Counted across all listener addresses, so the same port on IPv4 and on IPv6 gives 2
-			// and returns false.
-			return ipGlobalProperties.GetActiveTcpListeners().Count(ep => ep.Port == port) == 1; //is there only one listening port with an IP End Point having the requested port value?
+			return ipGlobalProperties.GetActiveTcpListeners().Any(ep => ep.Port == port); //is there a listening port with an IP End Point having the requested port value?
 		} //end 'IsLocallyListeningOnPort' method.
 
 
@@ -191,16 +188,17 @@ namespace branelor {
 			get {
 				bool ret;
 				try {
-					Ping pingSender = new Ping();
-					// This pings google.com by name, so a DNS failure also counts as offline;
-					// exceptions are turned into false.
-					string host = "google.com";
-					byte[] buffer = new byte[32]; //32 bytes is the default buffer size for Ping.Send
-					int timeout = 1000;    // Wait 1 second for a reply (use shorter timeouts to avoid UI freeze)
-					PingOptions pingOptions = new PingOptions();
-					// Blocks the calling thread for up to the 1000 ms timeout.
-					PingReply reply = pingSender.Send(host, timeout, buffer, pingOptions);
-					ret = reply.Status == IPStatus.Success;
+					using (Ping pingSender = new Ping()) {
+						// This pings google.com by name, so a DNS failure also counts as offline;
+						// exceptions are turned into false.
+						string host = "google.com";
+						byte[] buffer = new byte[32]; //32 bytes is the default buffer size for Ping.Send
+						int timeout = 1000;    // Wait 1 second for a reply (use shorter timeouts to avoid UI freeze)
+						PingOptions pingOptions = new PingOptions();
+						// Blocks the calling thread for up to the 1000 ms timeout.
+						PingReply reply = pingSender.Send(host, timeout, buffer, pingOptions);
+						ret = reply.Status == IPStatus.Success;
+					}
 				} catch (Exception) {
 					ret = false;
 				}

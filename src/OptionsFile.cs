@@ -24,12 +24,12 @@ namespace branelor
 			}
 
 			string path;
-			// Relative names are resolved against the assembly directory for the watcher only; the
-			// file itself is created and read relative to the current directory.
+			// Relative names are resolved against the current directory, where the file itself is
+			// created and read.
 			if (PathUtils.IsWellFormedAbsolutePath(file))
 				path = file;
 			else
-				path = Path.Combine(AssemblyUtils.ExecutingAssemblyDirectory, file);
+				path = Path.Combine(Environment.CurrentDirectory, file);
 
 			this.fileWatcher = new FileWatcher(path);
 			this.fileWatcher.Changed += fileWatcher_Changed;

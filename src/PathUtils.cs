@@ -124,8 +124,8 @@ namespace branelor
 
                                 // The run counts only if it covers the whole span. For
                                 // "x\a\b\a\b\y" the span is 2 and two segments match, so the
-                                // result is true.
-                                if (length >= 2 && length == spanLength) // match to end
+                                // result is true; a third copy only lengthens the run.
+                                if (length >= 2 && length >= spanLength) // match to end
                                 {
                                     return true;
                                 }

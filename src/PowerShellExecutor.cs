@@ -29,16 +29,17 @@ namespace branelor
                 RedirectStandardOutput = !debugMode
             };
 
-            var p = Process.Start(startInfo);
+            using (var p = Process.Start(startInfo))
+            {
+                // In debug mode output is not redirected and the shell-launched window shows it, so
+                // nothing can be read back and an empty string is returned without waiting.
+                if (!startInfo.RedirectStandardOutput)
+                    return "";
 
-            // In debug mode output is not redirected and the shell-launched window shows it, so
-            // nothing can be read back and an empty string is returned without waiting.
-            if (!startInfo.RedirectStandardOutput)
-                return "";
-
-            // Reading to the end blocks until the process closes its output, so this call returns
-            // only after the script has finished.
-            return p.StandardOutput.ReadToEnd();
+                // Reading to the end blocks until the process closes its output, so this call returns
+                // only after the script has finished.
+                return p.StandardOutput.ReadToEnd();
+            }
         }
     }
 }

@@ -17,7 +17,7 @@ namespace branelor
         protected const string argSwitchPrefixes = "/-";
         protected string[] args;
         protected List<string> argsLower;
-        protected Regex regexArgSwitch = new Regex(@"^[/-](.+)\:(.+)$", RegexOptions.IgnoreCase);
+        protected Regex regexArgSwitch = new Regex(@"^[/-](.+?)\:(.+)$", RegexOptions.IgnoreCase);
         protected bool isParsed;
 
         /// <summary>

@@ -46,8 +46,9 @@ namespace branelor
 		{
 			var prevInstHwnd = GetPreviousInstanceTopLevelWindow(topLevelWindowCaption);
 			if (prevInstHwnd != IntPtr.Zero) {
-				if (WinApi.ShowWindow(prevInstHwnd, WinApi.SW_SHOW))
-					return true;
+				// ShowWindow returns whether the window was visible before, not whether it is shown.
+				WinApi.ShowWindow(prevInstHwnd, WinApi.SW_SHOW);
+				return true;
 			}
 			return false;
 		}
@@ -95,9 +96,9 @@ namespace branelor
 			if (caption.ToString().ToLower() == topLevelWindowCaptionLower) {
 				uint pid;
 				WinApi.GetWindowThreadProcessId(hwnd, out pid);
-				// A process with two windows carrying the same caption makes Add throw.
-				Debug.Assert(!pidsToWindowHandles.ContainsKey(pid));
-				pidsToWindowHandles.Add(pid, hwnd);
+				// A process with two windows carrying the same caption keeps the first one found.
+				if (!pidsToWindowHandles.ContainsKey(pid))
+					pidsToWindowHandles.Add(pid, hwnd);
 			}
 			return true;
 		}

@@ -27,9 +27,9 @@ namespace branelor
 		}
 		public override bool TryInvokeMember(InvokeMemberBinder binder, object[] args, out object result)
 		{
-			// GetMethod throws when overloads share the name; the arguments are not used to choose
-			// one.
-			var method = _type.GetMethod(binder.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+			// The arguments' types choose among overloads that share the name.
+			var method = _type.GetMethod(binder.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy,
+				null, Array.ConvertAll(args, arg => arg == null ? typeof(object) : arg.GetType()), null);
 			if (method == null) {
 				result = null;
 				return false;

@@ -28,7 +28,8 @@ namespace branelor
 
             // The loop visits AllSmall, Sentence and AllCaps in that order. The Original entry is
             // placed just before the starting state, and any casing equal to the original is left
-            // out, so the cycle never shows the same text twice in a row.
+            // out, as is a casing equal to one already listed, so the cycle never shows the same
+            // text twice in a row.
             for (var s = StringCapper.States.AllSmall; s <= States.AllCaps; s = (States)(s + 1))
             {
                 if (s == current)
@@ -36,7 +37,7 @@ namespace branelor
                     orderedStates.Add(new CapStates(States.Original, original));
                     stateIndex = orderedStates.Count - 1;
                 }
-                if (stateToString(s) != original)
+                if (stateToString(s) != original && !orderedStates.Exists(state => state.Str == stateToString(s)))
                 {
                     orderedStates.Add(new CapStates(s, stateToString(s)));
                 }

@@ -33,6 +33,8 @@ namespace branelor
             this.LockedFileFileSpec = baseFilename;
             this.LockedFileDescription = description;
             this.lockedFileDescriptionPathSafe = PathUtils.MakeSafeFileNameFrom(this.LockedFileDescription, true);
+            // Copied before the watcher starts, so a failed copy leaves no watcher behind.
+            this.RecreateTempCopy();
 
             // The watcher fires on every change without debouncing; refreshing the copy is left to
             // the handler.
@@ -42,8 +44,6 @@ namespace branelor
                 fswLockedFile.Changed += new FileSystemEventHandler(FswLockedFile_Changed);
                 fswLockedFile.EnableRaisingEvents = true;
             }
-
-            this.RecreateTempCopy();
         }
 
         public void RecreateTempCopy()

@@ -105,6 +105,7 @@ namespace branelor
 					UriBranelor u = UriBranelor.EnsureAbsoluteUrlCanonicalized(urlForFunc, uriParam);
 					if (u != null)
 					{
+						uriParam = u;
 						req2 = WebUtils.CreateWebRequest(u.Url, userAgent);
 						req2.AllowAutoRedirect = false;
 						req2.Timeout = timeoutMs;
@@ -117,10 +118,10 @@ namespace branelor
 
 				string location = "";
 				string url = "";
+				int redirects = 0;
 
 				// The loop stops when a response has no Location header or the Location equals the
-				// URL just requested. It has no hop limit, so two URLs that redirect to each other
-				// keep it running.
+				// URL just requested. Past 50 redirects, as with automatic redirection, it fails.
 				do
 				{
 					if (resp == null)
@@ -129,6 +130,8 @@ namespace branelor
 					}
 					else
 					{
+						if (++redirects > 50)
+							throw new WebException("Too many redirects from " + urlParam);
 						url = location;
 						// The previous response must be closed before the next request, or its
 						// connection stays held.
@@ -138,8 +141,8 @@ namespace branelor
 					if (req != null)
 					{
 						// AllowAutoRedirect is off, so each Location header is followed here by
-						// hand; relative targets are resolved against the first URL when the next
-						// request is built.
+						// hand; relative targets are resolved against the URL just requested when
+						// the next request is built.
 						resp = (HttpWebResponse)req.GetResponse();
 						location = resp.Headers[HttpResponseHeader.Location];
 					}
@@ -159,7 +162,8 @@ namespace branelor
 				// body as the result.
 				if (e.Response != null)
 				{
-					stream = copyToMemoryStream(e.Response.GetResponseStream());
+					using (e.Response)
+						stream = copyToMemoryStream(e.Response.GetResponseStream());
 				}
 				if (e.InnerException != null)
 					Debug.WriteLine(e.InnerException.Message);
@@ -203,16 +207,18 @@ namespace branelor
 							int BUFFER = 2 * 1024;
 							byte[] buffer = new byte[BUFFER];
 							var s = "";
+							var decoder = Encoding.UTF8.GetDecoder();
 							int bytesRead = 0;
 							// The page is read in 2 KB chunks, stopping at the first title match
 							// or once the closing head tag has been seen. A title that comes after
 							// the head, or a page with neither, is read to the end.
 							while ((bytesRead = html.Read(buffer, 0, BUFFER)) > 0)
 							{
-								// Each chunk is decoded on its own, so a multi-byte UTF-8
-								// character split across two chunks decodes as replacement
-								// characters.
-								s += Encoding.UTF8.GetString(buffer, 0, bytesRead);
+								// The decoder keeps the first bytes of a multi-byte UTF-8
+								// character split across two chunks until the rest arrives.
+								var chars = new char[decoder.GetCharCount(buffer, 0, bytesRead)];
+								decoder.GetChars(buffer, 0, bytesRead, chars, 0);
+								s += new string(chars);
 								Match m = r.Match(s);
 								if (m.Success)
 								{
@@ -248,11 +254,12 @@ namespace branelor
 			htmlStream = null;
 			string mime = null;
 
-			var req = WebUtils.CreateWebRequest(UriScheme.Canonicalize(url), userAgent);
-			req.Timeout = 5000;
-			if (req != null)
+			try
 			{
-				try
+				// Made inside the try, so an unrecognized URI prefix reaches its handler below.
+				var req = WebUtils.CreateWebRequest(UriScheme.Canonicalize(url), userAgent);
+				req.Timeout = 5000;
+				if (req != null)
 				{
 					byte[] data = new byte[256];
 					htmlStream = DownloadHtml(url, timeoutMs, userAgent, false);
@@ -260,9 +267,9 @@ namespace branelor
 					{
 						var sr = new System.IO.StreamReader(htmlStream);
 
-						// Only the first 256 bytes are sniffed, and htmlStream is left positioned
-						// after them. A caller that reads it must reset Position.
+						// Only the first 256 bytes are sniffed; htmlStream is rewound for the caller.
 						int bytesRead = htmlStream.Read(data, 0, data.Length);
+						htmlStream.Position = 0;
 						IntPtr ptrMimeType = IntPtr.Zero;
 						try
 						{
@@ -290,20 +297,20 @@ namespace branelor
 						}
 					}
 				}
-				catch (WebException) { }
-				catch (ThreadAbortException) { }
-				catch (NotSupportedException e)
+			}
+			catch (WebException) { }
+			catch (ThreadAbortException) { }
+			catch (NotSupportedException e)
+			{
+				var errMsg = "The URI prefix is not recognized.";
+				if (e.Message == errMsg)
 				{
-					var errMsg = "The URI prefix is not recognized.";
-					if (e.Message == errMsg)
-					{
-						throw new ApplicationException(errMsg + ": " + url, e);
-					}
+					throw new ApplicationException(errMsg + ": " + url, e);
 				}
-				catch (Exception e)
-				{
-					ralvidor.Log.Error(e, new StringKeyValueList() { new StringKeyValuePair("url", url) }, true, true, false, true);
-				}
+			}
+			catch (Exception e)
+			{
+				ralvidor.Log.Error(e, new StringKeyValueList() { new StringKeyValuePair("url", url) }, true, true, false, true);
 			}
 			return mime ?? "unknown/unknown";
 

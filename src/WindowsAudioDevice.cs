@@ -110,9 +110,8 @@ namespace branelor
                         for (int i = 1; i < lines.Length; i++)
                         {
                             var device = FromCsv(lines[i]);
-                            // Add throws on a duplicate ID, which would leave the list partly
-                            // filled.
-                            _all.Add(device.ID, device);
+                            // A duplicate ID keeps the last device exported under it.
+                            _all[device.ID] = device;
                         }
                     }
                 }
@@ -151,9 +150,9 @@ namespace branelor
         {
             WindowsAudioDevice ret;
 
-            // Quotes are stripped and the line split on every comma, so a device name containing a
-            // comma yields more than 7 fields and throws.
-            var fields = csvLine.Replace("\"", "").Split(',');
+            // Every field is quoted, so the line is split on the quoted separator, and a device
+            // name may hold a comma.
+            var fields = csvLine.Trim('"').Split(new[] { "\",\"" }, StringSplitOptions.None);
 
             if (fields.Length != 7)
             {

@@ -23,20 +23,21 @@ namespace branelor.Compression
 		{
 			try
 			{
-				Process proc = new Process();
+				using (Process proc = new Process())
+				{
+					proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;			// Yes! Of course! Need to know for robocopy too!
+					proc.StartInfo.FileName = CmdLineExeFullPath;
+					proc.StartInfo.Arguments = args;
+					proc.Start();
 
-				proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;			// Yes! Of course! Need to know for robocopy too!
-				proc.StartInfo.FileName = CmdLineExeFullPath;
-				proc.StartInfo.Arguments = args;
-				proc.Start();
-
-				if (wait)
-					proc.WaitForExit();
+					if (wait)
+						proc.WaitForExit();
+				}
 			}
 			catch (Exception x)
 			{
 				ralvidor.Log.Error(x);
-				System.Diagnostics.Debugger.Break();
+				throw;
 			}
 		}
 

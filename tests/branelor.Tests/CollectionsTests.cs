@@ -94,6 +94,9 @@ namespace branelor.Tests
             Assert.Equal("a", list.GetCurrent());
             list.RemoveAt(7);
             Assert.Equal(2, list.Count);
+            list.GoTo(index: 1);
+            list.RemoveAt(0);
+            Assert.Equal("c", list.GetCurrent());
         }
 
         [Fact]
@@ -109,6 +112,8 @@ namespace branelor.Tests
             Assert.Equal(3, queue["z"]);
             Assert.Equal(3, queue.Dequeue());
             Assert.Equal(0, queue.Count);
+            int none;
+            Assert.False(queue.TryDequeue(out none));
             Assert.Throws<NotSupportedException>(() => queue.Enqueue(4));
         }
 
@@ -118,6 +123,10 @@ namespace branelor.Tests
             var queue = new QueuedDictionary<int, string>(true);
             queue.Add(1, "one");
             queue.Add(2, "two");
+            Assert.Throws<ArgumentException>(() => queue.Add(2, "again"));
+            var reader = new System.Threading.Thread(() => queue.ContainsKey(1)) { IsBackground = true };
+            reader.Start();
+            Assert.True(reader.Join(2000));
             string value;
             Assert.True(queue.TryGetValue(2, out value));
             Assert.Throws<NotSupportedException>(() => queue.Values);

@@ -18,6 +18,8 @@ namespace branelor.Tests
                 var watcher = new FileWatcher(folder.UncFile("watched.txt"));
                 var changes = 0;
                 watcher.Changed += (s, e) => Interlocked.Increment(ref changes);
+                var second = 0;
+                watcher.Changed += (s, e) => Interlocked.Increment(ref second);
 
                 File.WriteAllText(folder.File("watched.txt"), "disabled");
                 Thread.Sleep(1500);
@@ -29,6 +31,7 @@ namespace branelor.Tests
                 Assert.True(Wait.Until(() => changes > 0));
                 Thread.Sleep(1000);
                 Assert.Equal(1, changes);
+                Assert.Equal(1, second);
             }
         }
 

@@ -42,6 +42,7 @@ namespace branelor.Tests
         public void IsPartialPathRepeatedFindsARepeatedRun()
         {
             Assert.True(PathUtils.IsPartialPathRepeated(@"x\a\b\a\b\y"));
+            Assert.True(PathUtils.IsPartialPathRepeated(@"x\a\b\a\b\a\b\y"));
             Assert.True(PathUtils.IsPartialPathRepeated(@"\\srv\a\b\c\a\b\c\f.txt"));
             Assert.False(PathUtils.IsPartialPathRepeated(@"x\a\b\c\d\y"));
             Assert.False(PathUtils.IsPartialPathRepeated(@"C:\Update\Update\a\b\c"));

@@ -67,6 +67,7 @@ namespace branelor.Tests
 
             args = (ToolArgs)new ToolArgs().Parse(new[] { "-mode:slow" });
             Assert.Equal("slow", args.Mode);
+            Assert.Equal(@"c:\a.txt", ((ToolArgs)new ToolArgs().Parse(new[] { @"/mode:C:\a.txt" })).Mode);
             Assert.False(args.Verbose);
             Assert.Equal("", ((ToolArgs)new ToolArgs().Parse(new[] { "mode:x" })).Mode);
         }
@@ -135,6 +136,11 @@ namespace branelor.Tests
                 Assert.Equal(stamp, SevenZipExe.GetDateOfArchivedItem(archive, "notes.txt"));
                 Assert.Equal(DateTime.MinValue, SevenZipExe.GetDateOfArchivedItem(archive, "other.txt"));
                 Assert.Equal(DateTime.MinValue, SevenZipExe.GetDateOfArchivedItem(folder.File("none.7z"), "notes.txt"));
+
+                // A missing 7za.exe reaches the caller.
+                File.Move(SevenZipExe.CmdLineExeFullPath, folder.File("7za.exe"));
+                try { Assert.ThrowsAny<Exception>(() => SevenZipExe.Run7za("l \"" + archive + "\"", true)); }
+                finally { File.Move(folder.File("7za.exe"), SevenZipExe.CmdLineExeFullPath); }
             }
         }
     }

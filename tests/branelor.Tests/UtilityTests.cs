@@ -15,6 +15,7 @@ namespace branelor.Tests
         {
             Assert.Equal("Eeuf", new string("Éé\u00B5\u0192".Select(CharUtils.ToRoman).ToArray()));
             Assert.Equal('a', CharUtils.ToRoman('a'));
+            Assert.Equal("IiI", new string("\u012E\u012F\u0130".Select(CharUtils.ToRoman).ToArray()));
             Assert.Equal(')', CharUtils.ComplementaryBracket('('));
             Assert.Equal('<', CharUtils.ComplementaryBracket('>'));
             Assert.Equal('\0', CharUtils.ComplementaryBracket('"'));
@@ -186,6 +187,8 @@ namespace branelor.Tests
             Assert.Equal("http://", schemes.Default);
             Assert.Equal(":///", schemes.GetEndingFor("file"));
             Assert.Throws<RuntimeBinderException>(() => schemes.NoSuchMember);
+            dynamic math = new StaticMembersDynamicWrapper(typeof(Math));
+            Assert.Equal(5, math.Max(3, 5));
         }
 
         [Fact]

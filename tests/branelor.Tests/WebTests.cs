@@ -23,9 +23,15 @@ namespace branelor.Tests
                 case "/docs/": return new WebReply { Status = 302, Location = "page" };
                 case "/hop": return new WebReply { Status = 301, Location = "/page" };
                 case "/slow": return new WebReply { Body = Encoding.UTF8.GetBytes("late"), DelayMs = 500 };
+                case "/euros": return WebReply.Html(euros);
+                case "/loop": return new WebReply { Status = 302, Location = "/loop/again" };
+                case "/loop/again": return new WebReply { Status = 302, Location = "/loop" };
                 default: return WebReply.Html("<html><body>missing " + target + "</body></html>", 404);
             }
         });
+
+        // Three-byte characters that cross the 1 KB and 2 KB read boundaries.
+        static readonly string euros = "<title>" + new string('\u20AC', 1000) + "</title>";
 
         static string read(MemoryStream stream) => new StreamReader(stream).ReadToEnd();
 
@@ -56,10 +62,14 @@ namespace branelor.Tests
             using (var server = site())
             {
                 Assert.Contains("Local Page", read(WebUtils.DownloadHtml(server.Url("/hop"))));
-                // A relative Location is resolved against the first URL.
                 Assert.Contains("Local Page", read(WebUtils.DownloadHtml(server.Url("/docs/"))));
                 Assert.Contains("missing /gone", read(WebUtils.DownloadHtml(server.Url("/gone"))));
                 Assert.Null(WebUtils.DownloadHtml("not a url"));
+                Assert.Null(WebUtils.DownloadHtml(server.Url("/loop")));
+
+                // A relative Location is resolved against the URL that sent it, here on another host.
+                using (var away = new LocalWebServer((method, target, remote) => new WebReply { Status = 302, Location = server.Url("/hop") }))
+                    Assert.Contains("Local Page", read(WebUtils.DownloadHtml(away.Url("/elsewhere"))));
             }
         }
 
@@ -70,6 +80,7 @@ namespace branelor.Tests
             {
                 Assert.Equal("Local Page", WebUtils.GetPageTitle(server.Url("/page")));
                 Assert.Equal("", WebUtils.GetPageTitle(server.Url("/untitled")));
+                Assert.Equal(new string('\u20AC', 1000), WebUtils.GetPageTitle(server.Url("/euros")));
             }
         }
 
@@ -80,6 +91,7 @@ namespace branelor.Tests
             {
                 MemoryStream stream;
                 Assert.Equal("text/html", WebUtils.GetMimeType(server.Url("/page"), out stream));
+                Assert.StartsWith("<html>", read(stream));
                 stream.Dispose();
                 Assert.Equal("image/png", WebUtils.GetMimeType(server.Url("/image.png"), out stream));
                 stream.Dispose();
@@ -99,6 +111,12 @@ namespace branelor.Tests
                 state.Cancel = true;
                 Assert.True(state.AllDone.WaitOne(10000));
                 Assert.Equal("", state.RequestData.ToString());
+
+                // Characters split across reads; an error status.
+                state = new AsyncHtmlDownloader().BeginDownload(server.Url("/euros"));
+                Assert.True(state.AllDone.WaitOne(10000));
+                Assert.Equal(euros, state.RequestData.ToString());
+                Assert.True(new AsyncHtmlDownloader().BeginDownload(server.Url("/gone")).AllDone.WaitOne(10000));
             }
         }
 
@@ -108,6 +126,10 @@ namespace branelor.Tests
             using (var server = site())
             {
                 Assert.True(NetworkUtils.IsLocallyListeningOnPort(server.Port));
+                var secondAddress = new System.Net.Sockets.TcpListener(IPAddress.Parse("127.0.0.2"), server.Port);
+                secondAddress.Start();
+                Assert.True(NetworkUtils.IsLocallyListeningOnPort(server.Port));
+                secondAddress.Stop();
             }
             var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
             free.Start();

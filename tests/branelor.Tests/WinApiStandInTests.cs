@@ -54,9 +54,12 @@ namespace branelor.Tests
                 Assert.Equal("", ini.LoadDirect("Missing"));
                 Assert.False(ini.Load("Name", out count));
 
-                ini.SaveOption("Count", 7);
+                ini.SaveOption("Count", int.MinValue);
                 Assert.True(ini.Load("Count", out count));
-                Assert.Equal(7, count);
+                Assert.Equal(int.MinValue, count);
+                ini.SaveOption("Ratio", 1.0 / 3);
+                Assert.True(ini.Load("Ratio", out ratio));
+                Assert.Equal((1.0 / 3).ToString(), ratio.ToString());
             }
         }
 

@@ -32,9 +32,17 @@ namespace branelor.Utils.Async
         {
             RequestState myRequestState = (RequestState)ar.AsyncState;
             WebRequest myWebRequest = myRequestState.Request;
-            // EndGetResponse throws on network or HTTP errors here on a pool thread, and AllDone
-            // is then never set.
-            WebResponse myWebResponse = myWebRequest.EndGetResponse(ar);
+            WebResponse myWebResponse;
+            try
+            {
+                myWebResponse = myWebRequest.EndGetResponse(ar);
+            }
+            catch (WebException)
+            {
+                // A network failure or an HTTP error status ends the download with no text.
+                myRequestState.AllDone.Set();
+                return;
+            }
 
             if (!myRequestState.Cancel)
             {
@@ -63,13 +71,24 @@ namespace branelor.Utils.Async
 
             if (!myRequestState.Cancel)
             {
-                int read = responseStream.EndRead(asyncResult);
+                int read;
+                try
+                {
+                    read = responseStream.EndRead(asyncResult);
+                }
+                catch (Exception x) when (x is IOException || x is WebException)
+                {
+                    // A dropped connection ends the download with the text received so far.
+                    read = 0;
+                }
 
                 if (read > 0)
                 {
-                    // Each chunk is decoded on its own, so a multi-byte UTF-8 character split
-                    // across two reads is garbled.
-                    myRequestState.RequestData.Append(Encoding.UTF8.GetString(myRequestState.BufferRead, 0, read));
+                    // The decoder keeps the first bytes of a multi-byte UTF-8 character split
+                    // across two reads until the rest arrives.
+                    var chars = new char[myRequestState.StreamDecode.GetCharCount(myRequestState.BufferRead, 0, read)];
+                    myRequestState.StreamDecode.GetChars(myRequestState.BufferRead, 0, read, chars, 0);
+                    myRequestState.RequestData.Append(chars);
 
                     // Reads chain until a read returns 0 bytes, which marks end of stream.
                     IAsyncResult ar = responseStream.BeginRead(
