@@ -76,13 +76,11 @@ namespace branelor {
 		/// <returns></returns>
 		public static Bitmap Base64StringToBitmap(string base64String) {
 			//got this from internet.
-			Bitmap bmpReturn = null;
 			byte[] byteBuffer = Base64StrToBytes(base64String);
 			// GDI+ needs the source stream kept open for the bitmap's lifetime, so it is left to the
 			// collector with the bitmap; a MemoryStream holds no unmanaged resources.
 			MemoryStream memoryStream = new MemoryStream(byteBuffer);
-			bmpReturn = (Bitmap)Image.FromStream(memoryStream);
-			return bmpReturn;
+			return (Bitmap)Image.FromStream(memoryStream);
 		} //end 'Base64StringToBitmap' method.
 
 		//Found at: http://stackoverflow.com/a/20433028.

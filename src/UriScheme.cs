@@ -217,7 +217,6 @@ namespace branelor
                      match.Groups.Count == 4 )
                 {
                     string schemeVal    = match.Groups[2].ToString();
-                    string endingVal    = match.Groups[3].ToString();
 
                     scheme              = new UriScheme( schemeVal );
                 }
@@ -399,8 +398,6 @@ namespace branelor
             }
             else
             {
-                string replacement = uri;
-
                 string postSchemeText;
                 UriScheme scheme;
                 if ( TryParse( uri, false, out scheme, out postSchemeText ) )

@@ -265,15 +265,13 @@ namespace branelor
 					htmlStream = DownloadHtml(url, timeoutMs, userAgent, false);
 					if (htmlStream != null)
 					{
-						var sr = new System.IO.StreamReader(htmlStream);
-
 						// Only the first 256 bytes are sniffed; htmlStream is rewound for the caller.
 						int bytesRead = htmlStream.Read(data, 0, data.Length);
 						htmlStream.Position = 0;
 						IntPtr ptrMimeType = IntPtr.Zero;
 						try
 						{
-							UInt32 mimeResult = WinApi.FindMimeFromData(
+							WinApi.FindMimeFromData(
 								0,
 								null, //UrlFilename
 								data,

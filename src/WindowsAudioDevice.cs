@@ -98,7 +98,7 @@ namespace branelor
 			                get-audiodevice -list | export-csv -notypeinformation -path '" + csvPath + @"';
 		                ";
 
-                    var ret = PowerShellExecutor.Execute(powerShell);
+                    PowerShellExecutor.Execute(powerShell);
 
                     if (System.IO.File.Exists(csvPath))
                     {
@@ -197,7 +197,7 @@ namespace branelor
 			        set-audiodevice -id '" + (this.ID ?? "").Replace("'", "''") + @"'
 		        ";
 
-            var ret = PowerShellExecutor.Execute(powerShell);
+            PowerShellExecutor.Execute(powerShell);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace branelor.Utils.Async
             RequestState rs = new RequestState();
             rs.Request = wr;
 
-            IAsyncResult iarResp = wr.BeginGetResponse(new AsyncCallback(RespCallback), rs);
+            wr.BeginGetResponse(new AsyncCallback(RespCallback), rs);
 
             return rs;
         }
@@ -50,7 +50,7 @@ namespace branelor.Utils.Async
 
                 myRequestState.ResponseStream = responseStream;
 
-                IAsyncResult iarRead = responseStream.BeginRead(
+                responseStream.BeginRead(
                     myRequestState.BufferRead, 0,
                     BUFFER_SIZE,
                     new AsyncCallback(ReadCallBack),
@@ -91,7 +91,7 @@ namespace branelor.Utils.Async
                     myRequestState.RequestData.Append(chars);
 
                     // Reads chain until a read returns 0 bytes, which marks end of stream.
-                    IAsyncResult ar = responseStream.BeginRead(
+                    responseStream.BeginRead(
                         myRequestState.BufferRead, 0, BUFFER_SIZE,
                         new AsyncCallback(ReadCallBack), myRequestState);
                 }
