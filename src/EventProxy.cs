@@ -19,7 +19,7 @@ namespace branelor
             //lambda: (object x0, EventArgs x1) => d(x0, x1)
             var parameters = eventParams.Select(p => Expression.Parameter(p.ParameterType, "x")).ToArray();
             var body = Expression.Call(Expression.Constant(d), d.GetType().GetMethod("Invoke"), parameters[0], parameters[1]);
-            var lambda = Expression.Lambda(body, parameters.ToArray());
+            var lambda = Expression.Lambda(body, parameters);
 
             // The compiled lambda is passed as the target, so its Invoke becomes the handler's
             // body. Passing false makes a bad signature return null instead of throwing.

@@ -35,8 +35,8 @@ namespace branelor {
 			// Ticks to milliseconds: 3,000 ticks at a frequency of 1,000,000 gives 3,000 * 1000 /
 			// 1,000,000 = 3 ms. delta holds the time since the previous call; the return value is
 			// the time since Restart.
-			delta = (t2 - temp) * 1000M / (decimal)freq;
-			return (t2 - t1) * 1000M / (decimal)freq;
+			delta = (t2 - temp) * 1000M / freq;
+			return (t2 - t1) * 1000M / freq;
 		} //end 'GetMs()' method.
 
 		/// <summary>

@@ -44,7 +44,7 @@ namespace branelor
         {
             var argMatch = argsLower.Where(arg => arg.StartsWith($"/{argName}") || arg.StartsWith($"-{argName}"));
             if (argMatch.Count() > 0) {
-                var x = regexArgSwitch.Match(argMatch.First().ToString());
+                var x = regexArgSwitch.Match(argMatch.First());
                 if (x != null && x.Groups.Count == 3)
                     return x.Groups[2].ToString();
             }

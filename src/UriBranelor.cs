@@ -43,7 +43,7 @@ namespace branelor
             UriBranelor uri = null;
 
             // Non Empty strings only
-            if ( absoluteUrl.ToString() != "" )
+            if ( absoluteUrl != "" )
             {
                 // Groups: 1 is the scheme plus its "//" ending, 2 the scheme, 3 the host, 4 the
                 // path, 6 the query text after "?". The scheme may be empty, so "//host/path"

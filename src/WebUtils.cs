@@ -222,7 +222,7 @@ namespace branelor
 								Match m = r.Match(s);
 								if (m.Success)
 								{
-									title = m.Groups[1].Value.ToString();
+									title = m.Groups[1].Value;
 									break;
 								}
 								if (s.IndexOf("</head>", StringComparison.OrdinalIgnoreCase) >= 0)

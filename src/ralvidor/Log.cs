@@ -138,7 +138,7 @@ namespace ralvidor {
         const string LogLevelCommentForXmlOptionsFile = "0 = Only errors; 1 = Errors and Info; 2 = Errors, Info and Debug";
 
         public LogOptionsFile()
-            : base($"LogOptions.xml") {
+            : base("LogOptions.xml") {
         }
         public override void SaveAllOptions() {
             SaveOption("LogLevel", (int)LogOptions.LogLevel, LogLevelCommentForXmlOptionsFile);
