@@ -215,7 +215,7 @@ namespace branelor
                         break;
 
                     default:
-                        Debug.Assert(false, "Unexpected SuggestionSelectionSteps value");
+                        Debug.Assert(false, "Unexpected CursorSteps value");
                         return default(T);
                 }
             }

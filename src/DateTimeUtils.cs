@@ -31,34 +31,34 @@ namespace branelor
         /// </summary>
         public static string FormattedTimeFromMs(decimal ms, bool briefUnits = false, bool showMs = true, bool padSingleSecDigits = true)
         {
-            decimal hsc = 1000 * 60 * 60 * 24;
-            long remainder = (long)(ms / hsc);
+            decimal msPerUnit = 1000 * 60 * 60 * 24;
+            long wholeUnits = (long)(ms / msPerUnit);
             long days = 0, hours = 0, minutes = 0, seconds = 0;
-            if (remainder >= 1)
+            if (wholeUnits >= 1)
             {
-                days = remainder;
-                ms -= hsc * days;
+                days = wholeUnits;
+                ms -= msPerUnit * days;
             }
-            hsc = 1000 * 60 * 60;
-            remainder = (long)(ms / hsc);
-            if (remainder >= 1)
+            msPerUnit = 1000 * 60 * 60;
+            wholeUnits = (long)(ms / msPerUnit);
+            if (wholeUnits >= 1)
             {
-                hours = remainder;
-                ms -= hsc * hours;
+                hours = wholeUnits;
+                ms -= msPerUnit * hours;
             }
-            hsc = 1000 * 60;
-            remainder = (long)(ms / hsc);
-            if (remainder >= 1)
+            msPerUnit = 1000 * 60;
+            wholeUnits = (long)(ms / msPerUnit);
+            if (wholeUnits >= 1)
             {
-                minutes = remainder;
-                ms -= hsc * minutes;
+                minutes = wholeUnits;
+                ms -= msPerUnit * minutes;
             }
-            hsc = 1000;
-            remainder = (long)(ms / hsc);
-            if (remainder >= 1)
+            msPerUnit = 1000;
+            wholeUnits = (long)(ms / msPerUnit);
+            if (wholeUnits >= 1)
             {
-                seconds = remainder;
-                ms -= hsc * seconds;
+                seconds = wholeUnits;
+                ms -= msPerUnit * seconds;
             }
 
             StringBuilder sb = new StringBuilder();

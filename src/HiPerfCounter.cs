@@ -60,9 +60,8 @@ namespace branelor {
 
 		public void ReportTime(string actionMsg = "") {
 			if (beQuiet) return;
-			// The value is in milliseconds even though the variable name says microseconds.
-			decimal microsecondsCnt = GetMs();
-			System.Diagnostics.Debug.WriteLine("{0}\t{1:0.000}ms", actionMsg.Length > 0 ? actionMsg : "", microsecondsCnt);
+			decimal millisecondsCnt = GetMs();
+			System.Diagnostics.Debug.WriteLine("{0}\t{1:0.000}ms", actionMsg.Length > 0 ? actionMsg : "", millisecondsCnt);
 			// Calls Restart with the default useOneCpu = false, so only the constructor pins the
 			// thread.
 			Restart();

@@ -20,7 +20,7 @@ namespace branelor
 		{
 			var msgbox = new MessageBox();
 
-			var text = @"
+			var css = @"
 					* {
 						font-family: microsoft sans serif;
 						font-size: 8.25pt;
@@ -34,7 +34,7 @@ namespace branelor
 			browser.ScrollBarsEnabled = false;
 			msgbox.pnlLightLight.Controls.Add(browser);
 
-			browser.DocumentText = $"<html><head><style>{text}</style></head><body>{html}</body></html>";
+			browser.DocumentText = $"<html><head><style>{css}</style></head><body>{html}</body></html>";
 
 			// ShowDialog blocks until the dialog is closed, which only hides the form; Dispose
 			// then frees it with its panel and browser.

@@ -44,9 +44,9 @@ namespace branelor
         {
             var argMatch = argsLower.Where(arg => arg.StartsWith($"/{argName}") || arg.StartsWith($"-{argName}"));
             if (argMatch.Count() > 0) {
-                var x = regexArgSwitch.Match(argMatch.First());
-                if (x != null && x.Groups.Count == 3)
-                    return x.Groups[2].ToString();
+                var match = regexArgSwitch.Match(argMatch.First());
+                if (match != null && match.Groups.Count == 3)
+                    return match.Groups[2].ToString();
             }
             return "";
         }

@@ -51,9 +51,9 @@ namespace branelor.Compression
 
 			try
 			{
-				string json = ProcessUtils.ExecuteCmdAndRedirectToString(SevenZipExe.CmdLineExeFullPath, "l \"" + sevenZipFile + "\"", "");
+				string listing = ProcessUtils.ExecuteCmdAndRedirectToString(SevenZipExe.CmdLineExeFullPath, "l \"" + sevenZipFile + "\"", "");
 
-				string[] lines = json.Replace("\r\n", "\n").Split('\n');
+				string[] lines = listing.Replace("\r\n", "\n").Split('\n');
 				int iLine = 0;
 
 				// Header row with spaces removed; the listing rows start two lines below it, past
