@@ -196,7 +196,7 @@ namespace branelor
                         break;
 
                     case CursorSteps.PageUp:
-                        if (this.cursor == -1) this.cursor = 0;
+                        if (this.cursor == NullCursor) this.cursor = 0;
                         // The page size is always 1 here, so PageUp and PageDown move one item and
                         // clamp at the ends; from an unset cursor, PageDown moves to index 1.
                         int pageUpBy = 0;
@@ -205,7 +205,7 @@ namespace branelor
                         break;
 
                     case CursorSteps.PageDown:
-                        if (this.cursor == -1) this.cursor = 0;
+                        if (this.cursor == NullCursor) this.cursor = 0;
                         int pageDownBy = 0;
                         if (pageDownBy < 1) pageDownBy = 1;
                         if (((this.cursor += pageDownBy) >= this.Count)) this.cursor = this.Count - 1;

@@ -96,7 +96,7 @@ namespace branelor {
 
 		/// <param name="publicIPHasChanged">Will be true the first time argument is used and when the returned IP address is different from what it was the time before.</param>
 		/// <returns></returns>
-		public static string GetPublicIpAddress(out bool publicIPHasChanged, int timeoutMs = 10000, bool clearCache = false) {
+		public static string GetPublicIpAddress(out bool publicIPHasChanged, int timeoutMs = WebUtils.DefaultHttpRequestTimeoutMs, bool clearCache = false) {
 			// Clearing the cache forces a new lookup and also makes the change flag compare
 			// against "".
 			if (clearCache) cachedPublicIPAddress = "";
