@@ -56,7 +56,9 @@ namespace branelor.Tests
     /// <summary>
     /// A small HTTP/1.1 server on 127.0.0.1 for the web tests: each request gets the reply that
     /// the handler makes from its method, its target (a path, or a whole URL when the server is
-    /// used as a proxy) and the caller's address. Anything that is not HTTP is hung up on.
+    /// used as a proxy) and the caller's address. Anything that is not HTTP is hung up on. Every
+    /// connection is closed after one reply; Mono reads Proxy-Connection rather than Connection
+    /// when it talks to a proxy, so both say so.
     /// </summary>
     public sealed class LocalWebServer : IDisposable
     {
@@ -110,7 +112,7 @@ namespace branelor.Tests
                     var reply = handler(requestLine[0], requestLine[1], remote);
                     System.Threading.Thread.Sleep(reply.DelayMs);
                     var header = "HTTP/1.1 " + reply.Status + " Status\r\nContent-Type: " + reply.ContentType +
-                                 "\r\nContent-Length: " + reply.Body.Length + "\r\nConnection: close\r\n" +
+                                 "\r\nContent-Length: " + reply.Body.Length + "\r\nConnection: close\r\nProxy-Connection: close\r\n" +
                                  (reply.Location != null ? "Location: " + reply.Location + "\r\n" : "") + "\r\n";
                     var headerBytes = System.Text.Encoding.ASCII.GetBytes(header);
                     stream.Write(headerBytes, 0, headerBytes.Length);
